@@ -1,0 +1,89 @@
+using PaintDotNet;
+using PaintDotNet.Effects;
+using PaintDotNet.PropertySystem;
+using System;
+using System.Collections.Generic;
+using System.Drawing.Imaging;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+namespace PDNScript
+{
+    public class ScriptEffect
+    {
+        public string Name { get; set; }
+        public Type EffectType { get; set; }
+        public Effect Instance { get; set; }
+        public PropertyCollection Defaults { get; set; }
+        public EffectConfigDialog Dialog { get; set; }
+    }
+    /// <summary>
+    /// Builds the list of effects a script can call by scanning every loaded assembly once, when
+    /// the class is first used.
+    /// </summary>
+    public static class EffectFactory
+    {
+        static EffectFactory()
+        {
+            var baseType = typeof(Effect);
+            // GetTypes throws for assemblies that cannot be fully loaded, and that exception
+            // escapes the static constructor because it sits outside the per-type try.
+            var q = from s in AppDomain.CurrentDomain.GetAssemblies()
+                    from p in s.GetTypes() where baseType.IsAssignableFrom(p) && p.IsAbstract == false
+                    select p;
+            ScriptEffects = new List<ScriptEffect>();
+            foreach (var p in q)
+            {
+                try
+                {
+                    var effect = new ScriptEffect();
+                    // Strips a trailing "Effect", so "LevelsEffect" becomes "Levels".
+                    effect.Name = p.Name.EndsWith("Effect") ? p.Name.Substring(0, p.Name.Length - 6) : p.Name;
+
+
+                    // The scriptor itself is skipped so that a script cannot list or invoke it.
+                    if (p == typeof(PDNScriptPlugin)) continue;
+                    if (p == typeof(BlendEffect)) effect.Instance = new BlendEffect();
+                    else if (p == typeof(LevelsEffect)) effect.Instance = new LevelsEffect();
+                    else if (typeof(PropertyBasedEffect).IsAssignableFrom(p))
+                    {
+                        effect.Instance = (PropertyBasedEffect)Activator.CreateInstance(p);
+                        // RotateZoomEffect is excluded from CreateConfigDialog, so its Dialog
+                        // stays null.
+                        if (!(effect.Instance is RotateZoomEffect))
+                        {
+                            effect.Dialog = effect.Instance.CreateConfigDialog();
+                        }
+                    }
+                    else
+                    {
+                        effect.Instance = (Effect)Activator.CreateInstance(p);
+                        effect.Dialog = effect.Instance.CreateConfigDialog();
+                        var token = effect.Dialog != null ? effect.Dialog.EffectToken as PropertyBasedEffectConfigToken : null;
+                        // Effects that are not property based are listed only when their dialog
+                        // exposes a PropertyBasedEffectConfigToken, since that token is where
+                        // their defaults come from.
+                        if (token == null) continue;
+                        effect.Defaults = token.Properties;
+                    }
+                    if (effect.Instance is PropertyBasedEffect) effect.Defaults = ((PropertyBasedEffect)effect.Instance).CreatePropertyCollection();
+                    // Every listed effect carries a non-null Defaults collection, even if it is
+                    // empty.
+                    effect.Defaults = effect.Defaults ?? new PropertyCollection(new Property[] { });
+                    ScriptEffects.Add(effect);
+                }
+                catch (Exception)
+                {
+
+                }
+            }
+        }
+        public static List<ScriptEffect> ScriptEffects { get; private set; }
+        public static Effect Create(string effectName)
+        {
+
+            return null;
+        }
+    }
+}
