@@ -145,6 +145,7 @@ namespace PDNScript
                 EditorState.Script = Script.CreateScript();
                 EditorState.Function = EditorState.Script.Functions[0];
             }
+            EditorState.Script.ScriptFile = scriptFile;
 
             RefreshFunctionList();
 
@@ -289,12 +290,12 @@ namespace PDNScript
 
                 // The check applies only when the first return yields a variable. ScriptError is
                 // used here instead of a ParseError, so no text gets selected.
-                if (returns[0].Nodes[1].Token.Type == TokenType.Variable)
+                if (returns[0].Nodes[1].Nodes[0].Token.Type == TokenType.Variable)
                 {
-                    string var = returns[0].Nodes[1].Nodes[0].Token.Text;
+                    string var = returns[0].Nodes[1].Nodes[0].Nodes[0].Token.Text;
                     if (!AssignedVars.Contains(var)){
                         ScriptError = var + " is not assigned a value";
-                        ScriptErrorPos = returns[0].Nodes[1].Nodes[0].Token.StartPos;
+                        ScriptErrorPos = returns[0].Nodes[1].Nodes[0].Nodes[0].Token.StartPos;
                         return false;
                     }
                 }

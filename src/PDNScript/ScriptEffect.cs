@@ -82,8 +82,8 @@ namespace PDNScript
         public static List<ScriptEffect> ScriptEffects { get; private set; }
         public static Effect Create(string effectName)
         {
-
-            return null;
+            ScriptEffect effect = ScriptEffects.FirstOrDefault(se => se.Name == effectName);
+            return effect == null ? null : effect.Instance;
         }
     }
 }

@@ -1,0 +1,104 @@
+using PaintDotNet;
+using PaintDotNet.Effects;
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace PDNScript.Tests
+{
+    /// <summary>
+    /// The plugin as the host drives it: its dialog over the scripts in the Effects folder, then
+    /// Render.
+    /// </summary>
+    public class PluginTests : IDisposable
+    {
+        // The plugin's own path to its scripts. Under Mono with MONO_IOMAP=all, as the README
+        // runs it, the backslash separates folders.
+        private static readonly string effectsFolder = AppDomain.CurrentDomain.BaseDirectory + "Effects";
+        private static readonly string scriptFile = effectsFolder + "\\PDNScriptor.txt";
+
+        public PluginTests()
+        {
+            Directory.CreateDirectory(effectsFolder);
+            File.Delete(scriptFile);
+        }
+
+        public void Dispose()
+        {
+            File.Delete(scriptFile);
+        }
+
+        private static Surface Render(PDNScriptPlugin plugin, EffectConfigDialog dialog, Surface source)
+        {
+            var dst = new Surface(source.Width, source.Height);
+            plugin.Render(dialog.EffectToken, new RenderArgs(dst), new RenderArgs(source), new[] { new Rectangle(Point.Empty, source.Size) }, 0, 1);
+            return dst;
+        }
+
+        private static EffectConfigDialog Open(PDNScriptPlugin plugin)
+        {
+            EffectConfigDialog dialog = plugin.CreateConfigDialog();
+            dialog.Show();
+            return dialog;
+        }
+
+        [Fact]
+        public void RenderCopiesTheSourceWhileNoScriptIsApplied()
+        {
+            var plugin = new PDNScriptPlugin();
+            Surface source = Images.Pixel(1, 2, 3, 4);
+
+            Surface result = Render(plugin, plugin.CreateConfigDialog(), source);
+
+            Assert.Equal("1,2,3,4", Images.Bgra(result[0, 0]));
+        }
+
+        [Fact]
+        public void RenderDrawsWhatTheAppliedScriptReturns()
+        {
+            File.WriteAllText(scriptFile, "function Warm() { var a = source.Levels(0, 200, 0, 255, 1); return a.Blend(source, \"Multiply\", 128); }");
+            var plugin = new PDNScriptPlugin();
+            Surface source = Images.Pixel(100, 150, 220, 255);
+
+            EffectConfigDialog dialog = Open(plugin);
+            Surface result = Render(plugin, dialog, source);
+            dialog.Close();
+
+            // Levels(0, 200) takes 100 to 127 and 150 to 191; 220 is past 200, so 255.
+            ColorBgra levels = ColorBgra.FromBgra(127, 191, 255, 255);
+            ColorBgra expected = LayerBlendModeUtil.CreateCompositionOp(LayerBlendMode.Multiply, 128).Apply(source[0, 0], levels);
+            Assert.Equal(Images.Bgra(expected), Images.Bgra(result[0, 0]));
+        }
+
+        [Fact]
+        public void ReturningAnUnassignedVariableIsReported()
+        {
+            File.WriteAllText(scriptFile, "function Shade() { return y; }");
+
+            EffectConfigDialog dialog = Open(new PDNScriptPlugin());
+            string status = dialog.Controls.OfType<Label>().Single().Text;
+            dialog.Close();
+
+            Assert.Equal("Error: y is not assigned a value", status);
+        }
+
+        [Fact]
+        public void ANewScriptIsSavedOnOkAndReadBack()
+        {
+            const string function = "function Cool() { return source.Sepia(); }";
+
+            EffectConfigDialog dialog = Open(new PDNScriptPlugin());
+            dialog.Controls.OfType<RichTextBox>().Single().Text = function;
+            dialog.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            EffectConfigDialog reopened = Open(new PDNScriptPlugin());
+            string text = reopened.Controls.OfType<RichTextBox>().Single().Text;
+            reopened.Close();
+
+            Assert.Equal(function + Environment.NewLine + Environment.NewLine, File.ReadAllText(scriptFile));
+            Assert.Equal(function, text.Trim());
+        }
+    }
+}
