@@ -97,32 +97,46 @@ namespace PDNScript
         return LookAheadToken;
 
       int startpos = CurrentPosition;
-      Token tok;
-      do
+      while (true)
       {
-        tok = new Token(startpos, Math.Min(startpos + 1, Input.Length));
-        foreach (KeyValuePair<TokenType, Regex> pattern in Patterns)
-        {
-          Match m = pattern.Value.Match(Input, startpos);
-          // Strictly longer only, so the type declared first keeps a tie.
-          if (m.Success && (tok.Type == TokenType._UNDETERMINED_ || m.Length > tok.Length))
-          {
-            tok.Type = pattern.Key;
-            tok.EndPos = startpos + m.Length;
-          }
-        }
-        tok.Text = Input.Substring(tok.StartPos, tok.Length);
+        int length;
+        TokenType type = LongestMatch(Patterns, Input, startpos, TokenType._UNDETERMINED_, out length);
+        Token tok = new Token(startpos, startpos + length);
+        tok.Type = type;
+        tok.Text = Input.Substring(startpos, length);
 
-        if (SkipList.Contains(tok.Type))
+        if (!SkipList.Contains(type))
         {
-          startpos = tok.EndPos;
-          Skipped.Add(tok);
+          LookAheadToken = tok;
+          return tok;
+        }
+        Skipped.Add(tok);
+        startpos = tok.EndPos;
+      }
+    }
+
+    /// <summary>
+    /// The type of the longest of the patterns that match at pos; on equal length the first in
+    /// the patterns' order wins. When none matches, the unmatched type for one character. The
+    /// highlighter's scanner uses it too.
+    /// </summary>
+    internal static T LongestMatch<T>(IEnumerable<KeyValuePair<T, Regex>> patterns, string input, int pos, T unmatched, out int length)
+    {
+      T type = unmatched;
+      length = -1;
+      foreach (KeyValuePair<T, Regex> pattern in patterns)
+      {
+        Match m = pattern.Value.Match(input, pos);
+        // Strictly longer only, so the type declared first keeps a tie.
+        if (m.Success && m.Length > length)
+        {
+          type = pattern.Key;
+          length = m.Length;
         }
       }
-      while (SkipList.Contains(tok.Type));
-
-      LookAheadToken = tok;
-      return tok;
+      if (length < 0)
+        length = Math.Min(1, input.Length - pos);
+      return type;
     }
   }
 

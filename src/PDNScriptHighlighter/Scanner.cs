@@ -90,18 +90,10 @@ namespace PDNScriptHighlighter
             int start = CurrentPosition;
             while (lookAheadToken == null)
             {
-                var token = new Token(start, Math.Min(start + 1, Input.Length));
-                foreach (var pattern in patterns)
-                {
-                    Match match = pattern.Value.Match(Input, start);
-                    if (match.Success && (token.Type == TokenType._UNDETERMINED_ || match.Length > token.Length))
-                    {
-                        token.Type = pattern.Key;
-                        token.EndPos = start + match.Length;
-                    }
-                }
-                token.Text = Input.Substring(token.StartPos, token.Length);
-                if (token.Type == TokenType.WHITESPACE)
+                int length;
+                TokenType type = PDNScript.Scanner.LongestMatch(patterns, Input, start, TokenType._UNDETERMINED_, out length);
+                var token = new Token(start, start + length) { Type = type, Text = Input.Substring(start, length) };
+                if (type == TokenType.WHITESPACE)
                 {
                     Skipped.Add(token);
                     start = token.EndPos;
