@@ -25,7 +25,7 @@ namespace PDNScript
             Script script = new Script();
             Function func = new Function();
             func.Script = "function MyEffect1()\r\n{\r\n\r\n}\r\n";
-            func.Name = "MyNewEffect";
+            func.Name = "MyEffect1";
             script.Functions.Add(func);
             return script;
         }

@@ -86,6 +86,18 @@ namespace PDNScript.Tests
         }
 
         [Fact]
+        public void WithNoScriptFileTheFunctionListSelectsTheFunctionShown()
+        {
+            EffectConfigDialog dialog = Open(new PDNScriptPlugin());
+            var selected = (Function)dialog.Controls.OfType<MenuStrip>().Single().Items.OfType<ToolStripComboBox>().Single().SelectedItem;
+            string text = dialog.Controls.OfType<RichTextBox>().Single().Text;
+            dialog.Close();
+
+            Assert.NotNull(selected);
+            Assert.StartsWith("function " + selected.Name + "()", text);
+        }
+
+        [Fact]
         public void ANewScriptIsSavedOnOkAndReadBack()
         {
             const string function = "function Cool() { return source.Sepia(); }";
