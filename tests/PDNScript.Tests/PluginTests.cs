@@ -4,6 +4,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -95,6 +96,36 @@ namespace PDNScript.Tests
 
             Assert.NotNull(selected);
             Assert.StartsWith("function " + selected.Name + "()", text);
+        }
+
+        [Fact]
+        public void TextTypedAtTheEndOfAColouredLineGoesInWhereTheCaretIs()
+        {
+            EffectConfigDialog dialog = Open(new PDNScriptPlugin());
+            RichTextBox box = dialog.Controls.OfType<RichTextBox>().Single();
+            string line = box.Lines[0];
+
+            // A click past the end of the first line, then X and Y typed there.
+            int point = (box.Font.Height / 2 << 16) | (box.ClientSize.Width - 20);
+            Send(box, ButtonDown, 1, point);
+            Send(box, ButtonUp, 0, point);
+            Send(box, Character, 'X', 0);
+            Send(box, Character, 'Y', 0);
+            string text = box.Text;
+            dialog.Close();
+
+            Assert.StartsWith(line + "XY\n", text);
+        }
+
+        private const int ButtonDown = 0x201, ButtonUp = 0x202, Character = 0x102;
+
+        /// <summary>
+        /// Hands the control a window message, as the system does for a click or a typed key.
+        /// </summary>
+        private static void Send(Control control, int message, int wParam, int lParam)
+        {
+            var args = new object[] { Message.Create(control.Handle, message, (IntPtr)wParam, (IntPtr)lParam) };
+            control.GetType().GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, args);
         }
 
         [Fact]
