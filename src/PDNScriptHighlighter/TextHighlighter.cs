@@ -89,8 +89,9 @@ namespace PDNScriptHighlighter
                 Color colour;
                 if (colours.TryGetValue(child.Token.Type, out colour))
                 {
+                    int place = table.IndexOf(colour) + 1;
                     for (int i = child.Token.StartPos; i < child.Token.EndPos; i++)
-                        colourAt[i] = table.IndexOf(colour) + 1;
+                        colourAt[i] = place;
                 }
                 Colour(child, colourAt);
             }
