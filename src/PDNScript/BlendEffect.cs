@@ -64,9 +64,8 @@ namespace PDNScript
         protected override ControlInfo OnCreateConfigUI(PropertyCollection props)
         {
 
-            // The dialog created here is discarded, and the UI shown is built from an empty
-            // property collection, so none of this effect's properties appear as controls.
-            CreateConfigDialog();
+            // The UI shown is built from an empty property collection, so none of this effect's
+            // properties appear as controls.
 
             ControlInfo control = ControlInfo.CreateDefaultConfigUI(new PropertyCollection(new Property[] { }));
             return control;

@@ -72,7 +72,7 @@ namespace PDNScript
                 new Int32Property("InHigh",255, 0, 255),
                 new Int32Property("OutLow",0, 0, 255),
                 new Int32Property("OutHigh",255, 0, 255),
-                new DoubleProperty("Gamma",255, 0.001, 1000),
+                new DoubleProperty("Gamma",1, 0.001, 1000),
             });
         }
 

@@ -149,7 +149,7 @@ namespace PDNScript
 
             RefreshFunctionList();
 
-            // Loading and selecting change rtScript.Text, which sets isDirty. Clearing it here
+            // Colouring the text in Load changes rtScript.Text, which sets isDirty. Clearing it here
             // keeps an unedited session from rewriting the file.
             isDirty = false;
         }
@@ -562,7 +562,9 @@ namespace PDNScript
 
         private void rtScript_TextChanged(object sender, EventArgs e)
         {
-            isDirty = true;
+            // Showing a function's text is no edit of it.
+            if (!isSelectingFunction)
+                isDirty = true;
         }
 
         private void functionsComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -606,9 +608,11 @@ namespace PDNScript
 
         private void AddNewFunction()
         {
-            EditorState.Function = EditorState.Script.CreateFunction();
+            Function function = EditorState.Script.CreateFunction();
             RefreshFunctionList();
-            SelectFunction(EditorState.Function);
+            // The new function is a change to the script, though showing it is no edit.
+            isDirty = true;
+            SelectFunction(function);
         }
 
         protected override void Dispose(bool disposing)

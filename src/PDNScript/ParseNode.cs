@@ -297,14 +297,13 @@ namespace PDNScript
 
     public static ParseTree Load(string file)
     {
-      FileStream f = File.OpenRead(file);
-      BinaryFormatter b = new BinaryFormatter();
-      b.Binder = new ParseTreeBinder();
+      using (FileStream f = File.OpenRead(file))
+      {
+        BinaryFormatter b = new BinaryFormatter();
+        b.Binder = new ParseTreeBinder();
 
-      ParseTree pt = (ParseTree)b.Deserialize(f);
-      f.Close();
-
-      return pt;
+        return (ParseTree)b.Deserialize(f);
+      }
     }
 
     /// <summary>

@@ -35,10 +35,10 @@ namespace PDNScript
             Script script = new Script();
             script.ScriptFile = file;
             string scriptContents = File.ReadAllText(file);
-            // Each match is a whole "function name() { ... }" block. Names need at least two
-            // characters. The body stops at the first '}', so nested braces are not captured as
-            // one function.
-            Regex funcRegex = new Regex(@"\s*function\s+(?<name>([a-zA-Z_][a-zA-Z0-9_]+))\s*[(]+\s*[)]\s*{[^}]*}\s*");
+            // Each match is a whole "function name() { ... }" block. The body ends at the '}' that
+            // closes its '{': nested braces are counted, and braces in strings and comments are
+            // skipped.
+            Regex funcRegex = new Regex(@"\s*function\s+(?<name>([a-zA-Z_][a-zA-Z0-9_]*))\s*[(]+\s*[)]\s*{(?>""[^""\r\n]*""|//[^\n]*|/\*[\s\S]*?\*/|[^{}]|{(?<open>)|}(?<-open>))*(?(open)(?!))}\s*");
             MatchCollection funcMatches = funcRegex.Matches(scriptContents);
             foreach (Match match in funcMatches)
             {

@@ -27,10 +27,8 @@ namespace PDNScript
         static EffectFactory()
         {
             var baseType = typeof(Effect);
-            // GetTypes throws for assemblies that cannot be fully loaded, and that exception
-            // escapes the static constructor because it sits outside the per-type try.
             var q = from s in AppDomain.CurrentDomain.GetAssemblies()
-                    from p in s.GetTypes() where baseType.IsAssignableFrom(p) && p.IsAbstract == false
+                    from p in LoadableTypes(s) where baseType.IsAssignableFrom(p) && p.IsAbstract == false
                     select p;
             ScriptEffects = new List<ScriptEffect>();
             foreach (var p in q)
@@ -77,6 +75,20 @@ namespace PDNScript
                 {
 
                 }
+            }
+        }
+        /// <summary>
+        /// The assembly's types, or for one whose types cannot all be loaded, those that can.
+        /// </summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
             }
         }
         public static List<ScriptEffect> ScriptEffects { get; private set; }

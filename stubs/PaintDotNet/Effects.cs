@@ -130,9 +130,14 @@ namespace PaintDotNet.Effects
         {
         }
 
+        /// <summary>
+        /// The dialog's controls come from the effect's OnCreateConfigUI.
+        /// </summary>
         public override EffectConfigDialog CreateConfigDialog()
         {
-            return new EffectConfigDialog { EffectToken = new PropertyBasedEffectConfigToken(CreatePropertyCollection()) };
+            PropertyCollection props = CreatePropertyCollection();
+            OnCreateConfigUI(props);
+            return new EffectConfigDialog { EffectToken = new PropertyBasedEffectConfigToken(props) };
         }
 
         protected sealed override void OnSetRenderInfo(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs)

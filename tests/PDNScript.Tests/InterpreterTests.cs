@@ -1,5 +1,11 @@
 using PaintDotNet;
+using PaintDotNet.Effects;
+using System;
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using Xunit;
 
 namespace PDNScript.Tests
@@ -29,6 +35,9 @@ namespace PDNScript.Tests
             // Blue is below InLow, red at InHigh; green sits halfway, so 10 + 190 * sqrt(0.5).
             // Alpha is copied through.
             Assert.Equal("10,144,200,77", Images.Bgra(result[0, 0]));
+            // With every setting left at its default, Levels keeps the image as it is.
+            var unchanged = (Surface)Parse("function L() { return source.Levels(); }", source).Eval();
+            Assert.Equal("40,100,150,77", Images.Bgra(unchanged[0, 0]));
         }
 
         [Fact]
@@ -42,6 +51,47 @@ namespace PDNScript.Tests
 
             ColorBgra expected = LayerBlendModeUtil.CreateCompositionOp(LayerBlendMode.Screen, 255).Apply(source[0, 0], dark[0, 0]);
             Assert.Equal(Images.Bgra(expected), Images.Bgra(result[0, 0]));
+        }
+
+        [Fact]
+        public void BlendsConfigDialogOpens()
+        {
+            Effect blend = EffectFactory.Create("Blend");
+
+            Assert.NotNull(blend.CreateConfigDialog());
+        }
+
+        /// <summary>
+        /// Another assembly in the process has a type whose base type cannot be found. The effects
+        /// are listed all the same. The list is made once a process, so this runs in a new domain.
+        /// </summary>
+        [Fact]
+        public void EffectsAreListedBesideAnAssemblyWhoseTypesCannotAllLoad()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            var missing = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("Missing"), AssemblyBuilderAccess.Save, folder);
+            TypeBuilder baseType = missing.DefineDynamicModule("Missing", "Missing.dll").DefineType("Missing.Base", TypeAttributes.Public);
+            baseType.CreateType();
+            var broken = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("Broken"), AssemblyBuilderAccess.Save, folder);
+            broken.DefineDynamicModule("Broken", "Broken.dll").DefineType("Broken.Derived", TypeAttributes.Public, baseType).CreateType();
+            broken.Save("Broken.dll");
+
+            AppDomain domain = AppDomain.CreateDomain("effects", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.SetData("broken", Path.Combine(folder, "Broken.dll"));
+            domain.DoCallBack(ListEffects);
+            var names = (string[])domain.GetData("names");
+            AppDomain.Unload(domain);
+            Directory.Delete(folder, true);
+
+            Assert.Contains("Levels", names);
+            Assert.Contains("Blend", names);
+        }
+
+        private static void ListEffects()
+        {
+            Assembly.LoadFrom((string)AppDomain.CurrentDomain.GetData("broken"));
+            AppDomain.CurrentDomain.SetData("names", EffectFactory.ScriptEffects.Select(e => e.Name).ToArray());
         }
 
         [Fact]

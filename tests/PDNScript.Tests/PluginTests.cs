@@ -117,7 +117,7 @@ namespace PDNScript.Tests
             Assert.StartsWith(line + "XY\n", text);
         }
 
-        private const int ButtonDown = 0x201, ButtonUp = 0x202, Character = 0x102;
+        private const int MouseMove = 0x200, ButtonDown = 0x201, ButtonUp = 0x202, Character = 0x102;
 
         /// <summary>
         /// Hands the control a window message, as the system does for a click or a typed key.
@@ -126,6 +126,42 @@ namespace PDNScript.Tests
         {
             var args = new object[] { Message.Create(control.Handle, message, (IntPtr)wParam, (IntPtr)lParam) };
             control.GetType().GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, args);
+        }
+
+        [Fact]
+        public void EachFunctionInTheFileIsReadWhole()
+        {
+            const string function = "function Frame()\n{\n\t{ var a = source.Sepia(); } // }\n\treturn a;\n}";
+            File.WriteAllText(scriptFile, function + "\n\nfunction G() { return source.GaussianBlur(2); }");
+
+            EffectConfigDialog dialog = Open(new PDNScriptPlugin());
+            string text = dialog.Controls.OfType<RichTextBox>().Single().Text;
+            var names = dialog.Controls.OfType<MenuStrip>().Single().Items.OfType<ToolStripComboBox>().Single().Items.Cast<Function>().Select(f => f.Name);
+            dialog.Close();
+
+            Assert.Equal(function, text.Trim());
+            // A one-letter name is a name too.
+            Assert.Equal(new[] { "Frame", "G" }, names);
+        }
+
+        [Fact]
+        public void AddingAFunctionKeepsTheEditsOfTheOneShown()
+        {
+            const string function = "function Cool() { return source.Sepia(); }";
+
+            EffectConfigDialog dialog = Open(new PDNScriptPlugin());
+            dialog.Controls.OfType<RichTextBox>().Single().Text = function;
+            MenuStrip menu = dialog.Controls.OfType<MenuStrip>().Single();
+            Rectangle add = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.ToolTipText == "Add new function").Bounds;
+            int point = (add.Top + add.Height / 2 << 16) | (add.Left + add.Width / 2);
+            Send(menu, MouseMove, 0, point);
+            Send(menu, ButtonDown, 1, point);
+            Send(menu, ButtonUp, 0, point);
+            var functions = menu.Items.OfType<ToolStripComboBox>().Single().Items.Cast<Function>().ToList();
+            dialog.Close();
+
+            Assert.Equal(2, functions.Count);
+            Assert.Contains(functions, f => f.Script == function);
         }
 
         [Fact]
