@@ -292,9 +292,9 @@ namespace PDNScript
                 // used here instead of a ParseError, so no text gets selected.
                 if (returns[0].Nodes[1].Nodes[0].Token.Type == TokenType.Variable)
                 {
-                    string var = returns[0].Nodes[1].Nodes[0].Nodes[0].Token.Text;
-                    if (!AssignedVars.Contains(var)){
-                        ScriptError = var + " is not assigned a value";
+                    string varname = returns[0].Nodes[1].Nodes[0].Nodes[0].Token.Text;
+                    if (!AssignedVars.Contains(varname)){
+                        ScriptError = varname + " is not assigned a value";
                         ScriptErrorPos = returns[0].Nodes[1].Nodes[0].Nodes[0].Token.StartPos;
                         return false;
                     }
@@ -437,22 +437,22 @@ namespace PDNScript
                     // SelectionStart - 1 is the character just before the typed dot. A number
                     // before the dot is found first so that a decimal point does not open method
                     // completion.
-                    ParseNode var = Interpreter.FindTokenPos(TokenType.NUMBER, this.rtScript.SelectionStart - 1);
-                    if (var == null)
-                        var = Interpreter.FindTokenPos(TokenType.Variable, this.rtScript.SelectionStart - 1);
-                    if (var == null)
-                        var = Interpreter.FindTokenPos(TokenType.FunctionCall, this.rtScript.SelectionStart - 1);
+                    ParseNode node = Interpreter.FindTokenPos(TokenType.NUMBER, this.rtScript.SelectionStart - 1);
+                    if (node == null)
+                        node = Interpreter.FindTokenPos(TokenType.Variable, this.rtScript.SelectionStart - 1);
+                    if (node == null)
+                        node = Interpreter.FindTokenPos(TokenType.FunctionCall, this.rtScript.SelectionStart - 1);
 
                     // Completion opens only after a variable or a call result. Any other token,
                     // such as a number, returns here.
-                    if (var == null || var.Nodes.Count == 0 || (var.Token.Type != TokenType.Variable && var.Token.Type != TokenType.FunctionCall))
+                    if (node == null || node.Nodes.Count == 0 || (node.Token.Type != TokenType.Variable && node.Token.Type != TokenType.FunctionCall))
                         return;
 
                     UpdateVariables(this.Interpreter);
 
-                    if (var.Token.Type == TokenType.Variable)
+                    if (node.Token.Type == TokenType.Variable)
                     {
-                        string varname = var.Nodes[0].Token.Text;
+                        string varname = node.Nodes[0].Token.Text;
                         // Methods are offered only on variables that receive a value somewhere in
                         // the script.
                         if (!AssignedVars.Contains(varname))
@@ -547,9 +547,9 @@ namespace PDNScript
             // The character is cleared on each KeyDown, so keys that produce no KeyPress, such as
             // arrows, do not reuse the previous character in KeyUp.
             lastKeyChar = '\0';
-            // The key values are Up, Down, Enter and Escape, which navigate or close a completion
-            // list, so the parameter tooltip is hidden as well.
-            if (e.KeyValue == 38 || e.KeyValue == 40 || e.KeyValue == 13 || e.KeyValue == 27)
+            // Up, Down, Enter and Escape navigate or close a completion list, so the parameter
+            // tooltip is hidden as well.
+            if (e.KeyCode == Keys.Up || e.KeyCode == Keys.Down || e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape)
             {
                 toolTipError.Hide(rtScript);
             }
