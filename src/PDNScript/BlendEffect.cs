@@ -49,9 +49,8 @@ namespace PDNScript
         /// </summary>
         public void Render(Surface dst, Surface top, Surface btm, LayerBlendMode mode, byte alpha, PdnRegion rgn)
         {
-            var a = alpha;
             var bounds = rgn.GetBoundsInt();
-            var op = LayerBlendModeUtil.CreateCompositionOp(mode, a);
+            var op = LayerBlendModeUtil.CreateCompositionOp(mode, alpha);
             for (var y = 0; y < bounds.Height; ++y)
             {
                 for (var x = 0; x < bounds.Width; ++x)
@@ -67,8 +66,7 @@ namespace PDNScript
             // The UI shown is built from an empty property collection, so none of this effect's
             // properties appear as controls.
 
-            ControlInfo control = ControlInfo.CreateDefaultConfigUI(new PropertyCollection(new Property[] { }));
-            return control;
+            return ControlInfo.CreateDefaultConfigUI(new PropertyCollection(new Property[] { }));
         }
         protected override void OnCustomizeConfigUIWindowProperties(PropertyCollection props)
         {
@@ -102,8 +100,7 @@ namespace PDNScript
             // opaque.
             var at = new Int32Property("Transparency", 255, 0, 255);
             props.Add(at);
-            var coll = new PropertyCollection(props);
-            return coll;
+            return new PropertyCollection(props);
         }
 
 

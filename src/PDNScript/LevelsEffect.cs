@@ -58,8 +58,7 @@ namespace PDNScript
 
         protected override ControlInfo OnCreateConfigUI(PropertyCollection props)
         {
-            ControlInfo control = CreateDefaultConfigUI(props);
-            return control;
+            return CreateDefaultConfigUI(props);
         }
 
         protected override PropertyCollection OnCreatePropertyCollection()
@@ -120,15 +119,12 @@ namespace PDNScript
             {
                 return (byte)outHigh;
             }
-            var inRangeHigh = inHigh;
-            var inRangeLow = inLow;
-            var inRange = inRangeHigh - inRangeLow;
-            var zeroTo1 = (i - inRangeLow) * 1.0 / inRange;
+            var inRange = inHigh - inLow;
+            var zeroTo1 = (i - inLow) * 1.0 / inRange;
             var f = Math.Pow(zeroTo1, (1 / gamma));
             // The cast truncates toward zero rather than rounding, and nothing reclamps the value
             // when outLow is greater than outHigh.
-            byte v2 = (byte)((outHigh - outLow) * f + outLow);
-            return v2;
+            return (byte)((outHigh - outLow) * f + outLow);
         }
 
         private void Render(Surface dst, Surface src, Rectangle rect)

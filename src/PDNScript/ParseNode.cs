@@ -264,8 +264,7 @@ namespace PDNScript
     {
       StringBuilder sb = new StringBuilder();
 
-      int p = 0;
-      PrintNode(sb, this, p);
+      PrintNode(sb, this, 0);
       return sb.ToString();
     }
 
