@@ -27,26 +27,26 @@ namespace PDNScript
         static EffectFactory()
         {
             var baseType = typeof(Effect);
-            var q = from s in AppDomain.CurrentDomain.GetAssemblies()
-                    from p in LoadableTypes(s) where baseType.IsAssignableFrom(p) && p.IsAbstract == false
-                    select p;
+            var effectTypes = from assembly in AppDomain.CurrentDomain.GetAssemblies()
+                              from type in LoadableTypes(assembly) where baseType.IsAssignableFrom(type) && type.IsAbstract == false
+                              select type;
             ScriptEffects = new List<ScriptEffect>();
-            foreach (var p in q)
+            foreach (var type in effectTypes)
             {
                 try
                 {
                     var effect = new ScriptEffect();
                     // Strips a trailing "Effect", so "LevelsEffect" becomes "Levels".
-                    effect.Name = p.Name.EndsWith("Effect") ? p.Name.Substring(0, p.Name.Length - 6) : p.Name;
+                    effect.Name = type.Name.EndsWith("Effect") ? type.Name.Substring(0, type.Name.Length - 6) : type.Name;
 
 
                     // The scriptor itself is skipped so that a script cannot list or invoke it.
-                    if (p == typeof(PDNScriptPlugin)) continue;
-                    if (p == typeof(BlendEffect)) effect.Instance = new BlendEffect();
-                    else if (p == typeof(LevelsEffect)) effect.Instance = new LevelsEffect();
-                    else if (typeof(PropertyBasedEffect).IsAssignableFrom(p))
+                    if (type == typeof(PDNScriptPlugin)) continue;
+                    if (type == typeof(BlendEffect)) effect.Instance = new BlendEffect();
+                    else if (type == typeof(LevelsEffect)) effect.Instance = new LevelsEffect();
+                    else if (typeof(PropertyBasedEffect).IsAssignableFrom(type))
                     {
-                        effect.Instance = (PropertyBasedEffect)Activator.CreateInstance(p);
+                        effect.Instance = (PropertyBasedEffect)Activator.CreateInstance(type);
                         // RotateZoomEffect is excluded from CreateConfigDialog, so its Dialog
                         // stays null.
                         if (!(effect.Instance is RotateZoomEffect))
@@ -56,7 +56,7 @@ namespace PDNScript
                     }
                     else
                     {
-                        effect.Instance = (Effect)Activator.CreateInstance(p);
+                        effect.Instance = (Effect)Activator.CreateInstance(type);
                         effect.Dialog = effect.Instance.CreateConfigDialog();
                         var token = effect.Dialog != null ? effect.Dialog.EffectToken as PropertyBasedEffectConfigToken : null;
                         // Effects that are not property based are listed only when their dialog
